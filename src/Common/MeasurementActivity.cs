@@ -275,7 +275,7 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                     var result = weiboClient.Api.Status.NewStatusWithImage(new NewStatusWithImageRequest
                     {
                         Text = string.Format(CultureInfo.InvariantCulture, Properties.Resources.WeiboSentenceNew, index),
-                        ImageBuffer = (byte[])new ImageConverter().ConvertTo(Properties.Resources.ElveFenSurfing, typeof(byte[])),
+                        ImageBuffer = (byte[])new ImageConverter().ConvertTo(Properties.Resources.ChinaDravinixSurfing, typeof(byte[])),
                         VisibleType = StatusVisibleType.All
                     });
                     // An id above zero counts as a successful post. Any other result, or any
