@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using NORRIRA.Equipment.SocialNetwork.Weibo.Utility;
 
 namespace NORRIRA.Equipment.SocialNetwork.Weibo.Server
 {
@@ -23,7 +24,6 @@ namespace NORRIRA.Equipment.SocialNetwork.Weibo.Server
     /// </summary>
     public class Service
     {
-        private const string DateFormat = "ddd MMM dd HH:mm:ss zzz yyyy";
         private const int VisibleToAll = 0;
         private const int CommentOnCurrent = 1;
 
@@ -128,7 +128,7 @@ namespace NORRIRA.Equipment.SocialNetwork.Weibo.Server
             {
                 status.Id,
                 status.Text,
-                CreatedDate = status.Created.ToString(DateFormat, CultureInfo.InvariantCulture),
+                CreatedDate = status.Created.ToString(WeiboUtility.DateFormat, CultureInfo.InvariantCulture),
                 Author = new { status.Author.DisplayName }
             };
         }
