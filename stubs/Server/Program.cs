@@ -16,7 +16,7 @@ namespace NORRIRA.Equipment.SocialNetwork.Weibo.Server
         public static void Main(string[] args)
         {
             Service service = new Service(File.ReadAllLines(args[0]));
-            string prefix = args.Length > 1 ? args[1] : "http://127.0.0.1:8780/";
+            string prefix = args.Length > 1 ? args[1] : OAuth.DefaultServerUrl;
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(prefix);
             listener.Start();

@@ -21,6 +21,11 @@ namespace NORRIRA.Equipment.SocialNetwork.Weibo
         /// </summary>
         public const string ServerUrlVariable = "WEIBO_SERVER_URL";
 
+        /// <summary>
+        /// Where the library looks, and the stand-in server listens, when nothing else is set.
+        /// </summary>
+        public const string DefaultServerUrl = "http://127.0.0.1:8780/";
+
         private readonly Uri serverUrl;
         private readonly BindIPEndPoint bindIPEndPoint;
         private string accessToken;
@@ -31,7 +36,7 @@ namespace NORRIRA.Equipment.SocialNetwork.Weibo
         /// </summary>
         public OAuth(string appKey, string appSecret, string accessToken, string callbackUrl, BindIPEndPoint bindIPEndPoint)
         {
-            this.serverUrl = new Uri(Environment.GetEnvironmentVariable(ServerUrlVariable) ?? "http://127.0.0.1:8780/");
+            this.serverUrl = new Uri(Environment.GetEnvironmentVariable(ServerUrlVariable) ?? DefaultServerUrl);
             this.accessToken = accessToken;
             this.bindIPEndPoint = bindIPEndPoint;
         }
