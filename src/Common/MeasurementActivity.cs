@@ -85,7 +85,7 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                         UnicastIPAddressInformation ipAddress = User.TargetNetworkInterface.Data
                             .GetIPProperties()
                             .UnicastAddresses
-                            .First(ip => ip.Address.AddressFamily == AddressFamily.InterNetwork);
+                            .FirstOrDefault(ip => ip.Address.AddressFamily == AddressFamily.InterNetwork);
                         if (ipAddress != null)
                         {
                             ipEndPoint = new IPEndPoint(ipAddress.Address, 0);
@@ -404,37 +404,32 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
             {
                 Stopwatch stopwatch = new Stopwatch();
                 stopwatch.Start();
-                // The lambda loops itself until a matching comment arrives or cancellation is
-                // requested, and then returns true. The elapsed time measured here covers that
-                // whole polling loop.
+                // Each call of the lambda polls once. SpinUntil checks its own timeout only after
+                // about ten calls, so the lambda also ends the wait once HandlerTimeout has passed.
+                // Only a matching reply that is not cancelled is timed, and the elapsed time
+                // covers the whole polling.
+                CommentEntity comment = null;
                 if (SpinWait.SpinUntil(() =>
                 {
-                    CommentEntity comment;
-                    do
+                    bool isError;
+                    // task.Result is the id returned by TaskMasterStatus. It is 0 when the
+                    // post failed, but in that case the token was already cancelled.
+                    if (LoadComment(weiboClient, task.Result, currentIndex, User.TargetUser, out comment, out isError))
                     {
-                        bool isError;
-                        // task.Result is the id returned by TaskMasterStatus. It is 0 when the
-                        // post failed, but in that case the token was already cancelled.
-                        if (LoadComment(weiboClient, task.Result, currentIndex, User.TargetUser, out comment, out isError))
+                        // The partner answered with the error sentence, so this cycle is ended
+                        // instead of being timed as a reply.
+                        if (isError)
                         {
-                            // The partner answered with the error sentence, so this cycle is ended
-                            // instead of being timed as a reply.
-                            if (isError)
-                            {
-                                cancellationToken.Cancel();
-                                break;
-                            }
+                            cancellationToken.Cancel();
                         }
-                        else
-                        {
-                            // Polls every HandlerNotification (3 s) while nothing matches. A match
-                            // only leaves the loop through the while condition, because comment is
-                            // then set.
-                            Thread.Sleep(HandlerNotification);
-                        }
-                    } while (comment == null && cancellationToken.IsCancellationRequested == false);
-                    return true;
-                }, HandlerTimeout))
+                    }
+                    else
+                    {
+                        // Polls every HandlerNotification (3 s) while nothing matches.
+                        Thread.Sleep(HandlerNotification);
+                    }
+                    return comment != null || cancellationToken.IsCancellationRequested || stopwatch.ElapsedMilliseconds >= HandlerTimeout;
+                }, HandlerTimeout) && comment != null && cancellationToken.IsCancellationRequested == false)
                 {
                     stopwatch.Stop();
                     lock (lockObject)
@@ -463,24 +458,26 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                 try
                 {
                     // Polls the friends timeline every 3 s until the partner's post for this cycle
-                    // shows up or the run is cancelled.
+                    // shows up, the run is cancelled or HandlerTimeout passes. Each call of the
+                    // lambda polls once; SpinUntil checks its own timeout only after about ten
+                    // calls, so the lambda also ends the wait once HandlerTimeout has passed.
+                    bool hasContent = true;
                     if (SpinWait.SpinUntil(() =>
                     {
-                        bool hasContent = true;
-                        do
+                        string content = LoadTimeline(weiboClient, currentIndex, targetUser as string, out statusEntity);
+                        // Only the first poll of each wait pushes the rendered timeline to the
+                        // view. Later polls only look for the match.
+                        if (hasContent)
                         {
-                            string content = LoadTimeline(weiboClient, currentIndex, targetUser as string, out statusEntity);
-                            // Only the first poll of each wait pushes the rendered timeline to the
-                            // view. Later polls only look for the match.
-                            if (hasContent)
-                            {
-                                OnWebContentChanged(content);
-                                hasContent = false;
-                            }
+                            OnWebContentChanged(content);
+                            hasContent = false;
+                        }
+                        if (statusEntity == null)
+                        {
                             Thread.Sleep(HandlerNotification);
-                        } while (statusEntity == null && cancellationToken.IsCancellationRequested == false);
-                        return true;
-                    }, HandlerTimeout) == false)
+                        }
+                        return statusEntity != null || cancellationToken.IsCancellationRequested || stopwatch.ElapsedMilliseconds >= HandlerTimeout;
+                    }, HandlerTimeout) == false || statusEntity == null)
                     {
                         cancellationToken.Cancel();
                     }
@@ -575,7 +572,10 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                     try
                     {
                         stopwatch.Start();
-                        progressEventArgs.StartNewCycle();
+                        lock (lockObject)
+                        {
+                            progressEventArgs.StartNewCycle();
+                        }
                         OnProgressUpdated();
                         // Each step runs as a continuation of the one before and takes the shared
                         // token. Once a step calls Cancel and throws, the later continuations that
@@ -618,8 +618,11 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                     finally
                     {
                         stopwatch.Stop();
-                        progressEventArgs.SetTimeForCurrentCycle(stopwatch.Elapsed);
-                        progressEventArgs.SetStatusForCurrentCycle(isSucceed);
+                        lock (lockObject)
+                        {
+                            progressEventArgs.SetTimeForCurrentCycle(stopwatch.Elapsed);
+                            progressEventArgs.SetStatusForCurrentCycle(isSucceed);
+                        }
                         OnProgressUpdated();
                     }
                     currentIndex++;
@@ -657,7 +660,10 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                     try
                     {
                         stopwatch.Start();
-                        progressEventArgs.StartNewCycle();
+                        lock (lockObject)
+                        {
+                            progressEventArgs.StartNewCycle();
+                        }
                         OnProgressUpdated();
                         Task taskResult = Task.Factory.StartNew(TaskSlaveWaitStatus, targetUser, cancellationToken.Token)
                             .ContinueWith(TaskSlaveStatusAction, cancellationToken.Token)
@@ -691,8 +697,11 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                     finally
                     {
                         stopwatch.Stop();
-                        progressEventArgs.SetTimeForCurrentCycle(stopwatch.Elapsed);
-                        progressEventArgs.SetStatusForCurrentCycle(isSucceed);
+                        lock (lockObject)
+                        {
+                            progressEventArgs.SetTimeForCurrentCycle(stopwatch.Elapsed);
+                            progressEventArgs.SetStatusForCurrentCycle(isSucceed);
+                        }
                         OnProgressUpdated();
                     }
                     currentIndex++;
@@ -792,11 +801,11 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                     // only marks the object as disposed.
                     if (disposing == true)
                     {
+                        // Stop cancels and aborts the worker before the token source is disposed
+                        // below, and before the fields the worker reads are cleared.
+                        Stop();
                         User = null;
                         openAuth = null;
-                        // Stop cancels and aborts the worker before the token source is disposed
-                        // below.
-                        Stop();
                         if (cancellationToken != null)
                         {
                             cancellationToken.Dispose();

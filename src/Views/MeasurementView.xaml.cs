@@ -247,9 +247,11 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Views
         /// </summary>
         private void OnUserActivityFinished(object sender, MeasurementActivityFinishedEventArgs e)
         {
-            // Both fields are read here without a null check, off the UI thread, while stopping
-            // may already have cleared them.
-            if (e.IsCancel || (!user1Activity.IsRunning && !user2Activity.IsRunning))
+            // This runs off the UI thread, while stopping may already have cleared both fields,
+            // so each is read once and checked for null.
+            MeasurementActivity activity1 = user1Activity;
+            MeasurementActivity activity2 = user2Activity;
+            if (e.IsCancel || (activity1 != null && activity2 != null && !activity1.IsRunning && !activity2.IsRunning))
             {
                 Dispatcher.BeginInvoke(
                     new Action(() =>

@@ -72,6 +72,29 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Tests
         }
 
         [Fact]
+        public void SilentPartnerEndsTheRunAtTheWaitTimeout()
+        {
+            MeasurementViewModel users = Users();
+            // The Slave waits for a post that nobody makes, so the Master's post is never answered.
+            users.User2.TargetUser = "Carol";
+            using (MeasurementActivity master = new MeasurementActivity(users.User1))
+            using (MeasurementActivity slave = new MeasurementActivity(users.User2))
+            {
+                Watch masterWatch = Start(master);
+                Watch slaveWatch = Start(slave);
+                // A wait gives up after 20 s, and the run ends as cancelled.
+                Assert.True(masterWatch.Finished.Wait(TimeSpan.FromSeconds(45)) && slaveWatch.Finished.Wait(TimeSpan.FromSeconds(5)));
+                foreach (Watch watch in new[] { masterWatch, slaveWatch })
+                {
+                    Assert.True(watch.Cancelled);
+                    Assert.Equal(0, watch.Progress.SuccessRate);
+                }
+                Assert.Equal(1, masterWatch.Progress.NewStatusPostedRate);
+                Assert.Equal(TimeSpan.Zero, masterWatch.Progress.WaitTimeForNewComment[0]);
+            }
+        }
+
+        [Fact]
         public void FailedLogonRunsNoCycle()
         {
             MeasurementViewModel users = Users();
