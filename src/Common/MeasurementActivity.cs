@@ -409,7 +409,7 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                 // Only a matching reply that is not cancelled is timed, and the elapsed time
                 // covers the whole polling.
                 CommentEntity comment = null;
-                if (SpinWait.SpinUntil(() =>
+                SpinWait.SpinUntil(() =>
                 {
                     bool isError;
                     // task.Result is the id returned by TaskMasterStatus. It is 0 when the
@@ -429,7 +429,8 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                         Thread.Sleep(HandlerNotification);
                     }
                     return comment != null || cancellationToken.IsCancellationRequested || stopwatch.ElapsedMilliseconds >= HandlerTimeout;
-                }, HandlerTimeout) && comment != null && cancellationToken.IsCancellationRequested == false)
+                }, HandlerTimeout);
+                if (comment != null && cancellationToken.IsCancellationRequested == false)
                 {
                     stopwatch.Stop();
                     lock (lockObject)
@@ -462,7 +463,7 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                     // lambda polls once; SpinUntil checks its own timeout only after about ten
                     // calls, so the lambda also ends the wait once HandlerTimeout has passed.
                     bool hasContent = true;
-                    if (SpinWait.SpinUntil(() =>
+                    SpinWait.SpinUntil(() =>
                     {
                         string content = LoadTimeline(weiboClient, currentIndex, targetUser as string, out statusEntity);
                         // Only the first poll of each wait pushes the rendered timeline to the
@@ -477,7 +478,8 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                             Thread.Sleep(HandlerNotification);
                         }
                         return statusEntity != null || cancellationToken.IsCancellationRequested || stopwatch.ElapsedMilliseconds >= HandlerTimeout;
-                    }, HandlerTimeout) == false || statusEntity == null)
+                    }, HandlerTimeout);
+                    if (statusEntity == null)
                     {
                         cancellationToken.Cancel();
                     }
