@@ -376,8 +376,8 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                 if (PublishNewStatus(weiboClient, currentIndex, out statusId))
                 {
                     status = true;
-                    StatusEntity statuses;
-                    OnWebContentChanged(LoadTimeline(weiboClient, -1, null, out statuses));
+                    StatusEntity statusEntity;
+                    OnWebContentChanged(LoadTimeline(weiboClient, -1, null, out statusEntity));
                 }
                 else
                 {
@@ -438,8 +438,8 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
                         progressEventArgs.SetTimeForNewComment(stopwatch.Elapsed);
                     }
                     OnProgressUpdated();
-                    StatusEntity comments;
-                    OnWebContentChanged(LoadTimeline(weiboClient, -1, null, out comments));
+                    StatusEntity statusEntity;
+                    OnWebContentChanged(LoadTimeline(weiboClient, -1, null, out statusEntity));
                 }
                 else
                 {

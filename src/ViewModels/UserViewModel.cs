@@ -12,7 +12,7 @@ namespace NORRIRA.Equipment.SocialNetwork.App.ViewModels
     public class UserViewModel : BaseViewModel, IDataErrorInfo
     {
         private String panelLabel;
-        private String socialnetwork;
+        private String socialNetwork;
         private String userName;
         private String password;
         private String targetUser;
@@ -26,7 +26,7 @@ namespace NORRIRA.Equipment.SocialNetwork.App.ViewModels
         {
             this.panelLabel = "User";
             this.behaviorType = BehaviorType.Master;
-            this.socialnetwork = "Weibo";
+            this.socialNetwork = "Weibo";
             this.userName = String.Empty;
             this.password = String.Empty;
             this.targetUser = String.Empty;
@@ -94,14 +94,14 @@ namespace NORRIRA.Equipment.SocialNetwork.App.ViewModels
         {
             get
             {
-                return this.socialnetwork;
+                return this.socialNetwork;
             }
 
             set
             {
-                if (this.socialnetwork != value)
+                if (this.socialNetwork != value)
                 {
-                    this.socialnetwork = value;
+                    this.socialNetwork = value;
                     this.OnPropertyChanged("SocialNetwork");
                 }
             }
