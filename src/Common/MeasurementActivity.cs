@@ -70,8 +70,8 @@ namespace NORRIRA.Equipment.SocialNetwork.App.Common
         {
             User = user;
             openAuth = new OAuth(
-                "YOUR_APP_KEY",
-                "YOUR_APP_SECRET",
+                App.AppKey,
+                App.AppSecret,
                 null,
                 "http://www.vendor.example/nt/",
                 (point, endPoint, count) =>
