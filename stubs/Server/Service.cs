@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using NORRIRA.Equipment.SocialNetwork.Weibo.Enums;
 using NORRIRA.Equipment.SocialNetwork.Weibo.Utility;
 
 namespace NORRIRA.Equipment.SocialNetwork.Weibo.Server
@@ -24,9 +25,6 @@ namespace NORRIRA.Equipment.SocialNetwork.Weibo.Server
     /// </summary>
     public class Service
     {
-        private const int VisibleToAll = 0;
-        private const int CommentOnCurrent = 1;
-
         private readonly List<Account> accounts = new List<Account>();
         private readonly Dictionary<string, Account> sessions = new Dictionary<string, Account>();
         private readonly List<Post> statuses = new List<Post>();
@@ -77,7 +75,7 @@ namespace NORRIRA.Equipment.SocialNetwork.Weibo.Server
                         return new
                         {
                             StatusList = this.statuses
-                                .Where(s => s.Visible == VisibleToAll || s.Author == user)
+                                .Where(s => s.Visible == (int)StatusVisibleType.All || s.Author == user)
                                 .OrderByDescending(s => s.Id)
                                 .Take((int)body["RecordPerPage"])
                                 .Select(ToJson)
@@ -93,7 +91,7 @@ namespace NORRIRA.Equipment.SocialNetwork.Weibo.Server
                     case "/statuses/repost":
                         Post reposted = this.FindStatus(body);
                         Post repost = this.Add(this.statuses, new Post { Author = user, Text = (string)body["Status"], Target = reposted });
-                        if ((int)body["CommentType"] == CommentOnCurrent)
+                        if ((int)body["CommentType"] == (int)CommentType.Current)
                         {
                             this.Add(this.comments, new Post { Author = user, Text = repost.Text, Target = reposted });
                         }
